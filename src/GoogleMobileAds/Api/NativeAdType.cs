@@ -1,0 +1,5 @@
+namespace GoogleMobileAds.Api {
+    public enum NativeAdType {
+        CustomTemplate
+    }
+}
