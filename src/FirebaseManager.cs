@@ -33,6 +33,7 @@ public class FirebaseManager : MonoBehaviour {
         Debug.Log("Recibido token de registro");
 
         tokenUsuario = token.Token;
+        PlayerPrefs.SetString("token", tokenUsuario);
     }
 
     /// <summary>
