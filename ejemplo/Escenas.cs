@@ -238,7 +238,7 @@ public static class Escenas
         suelo.AddComponent<Collider2D>().size = new Vector2(1.5f, 1);
         manager.prefabResureccion = Objeto("PlataformaResurreccion", null, false);
         manager.prefabResureccion.AddComponent<SpriteRenderer>().sprite = Imagen("plataforma");
-        manager.prefabResureccion.AddComponent<Collider2D>().size = new Vector2(3, 1);
+        manager.prefabResureccion.AddComponent<Collider2D>().size = new Vector2(1.5f, 1);
 
         manager.textoPuntos = Texto("Puntos", null, "0");
         manager.textoCuenta = Texto("CuentaAtras", null, "3");

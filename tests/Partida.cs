@@ -77,14 +77,16 @@ public sealed class Partida : IDisposable
         string pantalla = "";
         for (int n = 0; n < ladrillos; n++)
         {
+            float anterior = float.NaN;
             while (true)
             {
                 pantalla = Pantalla();
-                string[] filas = pantalla.Split('\n');
-                float camara = Posicion(filas.First(l => l.StartsWith("Camara"))).y;
-                var bloques = filas.Where(l => l.StartsWith("Ladrillo(Clone)") || l.StartsWith("Base") || l.StartsWith("PlataformaResurreccion")).Select(Posicion).ToList();
-                float distancia = bloques.Count > 1 ? Math.Abs(bloques[^1].x - bloques[^2].x) : 1;
-                if (bloques.Count > 1 && bloques[^1].y <= camara + 1.5f && (fallar ? distancia > 1.8f : distancia < 0.05f))
+                var bloques = pantalla.Split('\n').Where(l => l.StartsWith("Ladrillo(Clone)") || l.StartsWith("Base") || l.StartsWith("PlataformaResurreccion")).ToList();
+                // Solo se suelta el ladrillo que ya va y viene.
+                float x = Posicion(bloques[^1]).x, antes = anterior;
+                anterior = x;
+                float distancia = Math.Abs(x - Posicion(bloques[^2]).x);
+                if (bloques[^1].StartsWith("Ladrillo") && Math.Abs(x - antes) > 0 && (fallar ? distancia > 1.8f : distancia < 0.05f))
                     break;
             }
             Enviar("tocar", "esperar 2");
