@@ -68,7 +68,7 @@ public static class Escenas
         TraduccionImagen imagenLogo = logo.AddComponent<TraduccionImagen>();
         imagenLogo.castellano = Imagen("logo_castellano");
         imagenLogo.ingles = Imagen("logo_ingles");
-        Objeto("Logged").AddComponent<Logged>();
+        Boton("Reintentar", inicio, Objeto("Logged").AddComponent<Logged>(), "ReintentarConexion");
         Objeto("MinimizarApp").AddComponent<MinimizarApp>();
         BotonesApp app = Objeto("BotonesApp").AddComponent<BotonesApp>();
         Boton("Jugar", inicio, app, "BototonJugar");

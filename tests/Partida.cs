@@ -108,12 +108,15 @@ public sealed class Servidor : IDisposable
     public readonly BlockingCollection<string> lineas = new();
     public readonly string url;
 
-    public Servidor()
+    public Servidor(int puerto = 0)
     {
-        var libre = new TcpListener(IPAddress.Loopback, 0);
-        libre.Start();
-        int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-        libre.Stop();
+        if (puerto == 0)
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+        }
         url = "http://127.0.0.1:" + puerto;
         proceso = Partida.Arrancar("Servidor.dll", lineas, puerto.ToString());
         proceso.Start();
@@ -133,5 +136,16 @@ public sealed class Servidor : IDisposable
         return string.Join("\n", leidas);
     }
 
-    public void Dispose() => proceso.Kill();
+    // Una petición hecha directamente, como la haría otro jugador.
+    public string Peticion(string servicio, object cuerpo)
+    {
+        using var cliente = new HttpClient();
+        return cliente.PostAsync(url + "/webservice.php/" + servicio, new StringContent(System.Text.Json.JsonSerializer.Serialize(cuerpo))).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    public void Dispose()
+    {
+        proceso.Kill();
+        proceso.WaitForExit();
+    }
 }
