@@ -18,6 +18,7 @@ public static class Programa
     {
         Escenas.Registrar();
         Motor.Cargar("Menu");
+        Motor.Fotograma();
         string linea;
         while ((linea = Console.ReadLine()) != null && linea.Trim() != "salir")
             Ejecutar(linea.Trim());
@@ -51,7 +52,7 @@ public static class Programa
                 break;
             case "facebook":
                 string[] datos = resto.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                FB.CuentaDelDialogo(datos[0], datos[1], datos[2], datos.Length > 3 ? datos[3] : null);
+                FB.CuentaDelDialogo(datos.ElementAtOrDefault(0), datos.ElementAtOrDefault(1), datos.ElementAtOrDefault(2), datos.ElementAtOrDefault(3));
                 break;
             case "mensaje":
                 Mensaje(resto);

@@ -73,9 +73,12 @@ namespace Facebook.Unity
 
         public static bool IsLoggedIn => sesion != null;
 
-        // La cuenta con la que el diálogo de login iniciará sesión; la misma id es la misma cuenta.
+        // La cuenta con la que el diálogo de login iniciará sesión (ninguna sin id); la misma id es la misma cuenta.
         public static void CuentaDelDialogo(string id, string nombre, string apellido, string email)
         {
+            dialogo = null;
+            if (id == null)
+                return;
             if (!cuentas.TryGetValue(id, out dialogo))
                 dialogo = cuentas[id] = new CuentaFacebook { id = id };
             dialogo.nombre = nombre;
