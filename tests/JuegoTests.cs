@@ -68,6 +68,11 @@ public class JuegoTests
         Assert.Contains("PuntosFinales: \"1\"", pantalla);
         Assert.Contains("Intersticiales mostrados: 1", pantalla);
         Assert.DoesNotContain("PanelSegundoIntento", pantalla);
+        pantalla = partida.Enviar("pulsar BotonesApp.BotonReplay").Pantalla();
+        Assert.Contains("CuentaAtras: \"3\"", pantalla);
+        Assert.DoesNotContain("PanelFinal", pantalla);
+        // La revancha carga otro intersticial.
+        Assert.Contains("Intersticiales mostrados: 2", partida.Enviar("esperar 3.5").Soltar(1, fallar: true));
         Assert.Contains("MejorPuntuacion: \"1\"", partida.Enviar("pulsar BotonesApp.BotonMenu").Pantalla());
         Assert.Contains("Sonido MusicaJuego: Stop", partida.Fin());
     }

@@ -45,7 +45,9 @@ public class MenuTests
     public void LosBotonesDelMenuCarganSusEscenas()
     {
         using var partida = new Partida();
-        Assert.StartsWith("== Instrucciones ==", partida.Enviar("pulsar BotonesApp.BotonInstrucciones").Pantalla());
+        string instrucciones = partida.Enviar("pulsar BotonesApp.BotonInstrucciones").Pantalla();
+        Assert.StartsWith("== Instrucciones ==", instrucciones);
+        Assert.Contains("Banner: no", instrucciones);
         Assert.StartsWith("== Menu ==", partida.Enviar("pulsar BotonesApp.BotonMenu").Pantalla());
         Assert.StartsWith("== LoginPreRanking ==", partida.Enviar("pulsar BotonesApp.BotonRankingFinal").Pantalla());
         partida.Enviar("pulsar BotonesApp.BotonMenu", "pulsar BotonesApp.BotonMasJuegos", "pulsar BotonesApp.BotonCompartir");

@@ -5,7 +5,7 @@ public class ServidorTests
     static Partida Registrarse(Servidor servidor, string nombre, string email, string contraseña = "secreta")
     {
         var partida = new Partida(servidor);
-        partida.Enviar("pulsar CambioLogin.AbrirOpciones", "escribir nombreRegistro " + nombre, "escribir emailRegistro " + email, "escribir contraseñaRegistro " + contraseña, "pulsar WebServices.BotonRegistrar", "esperar 0.1");
+        partida.Enviar("pulsar MostrarEsconderBanner.EsconderBanner", "pulsar CambioLogin.AbrirOpciones", "escribir nombreRegistro " + nombre, "escribir emailRegistro " + email, "escribir contraseñaRegistro " + contraseña, "pulsar WebServices.BotonRegistrar", "esperar 0.1");
         return partida;
     }
 
@@ -14,11 +14,11 @@ public class ServidorTests
     {
         using var servidor = new Servidor();
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
-        string menu = partida.Enviar("pulsar MostrarEsconderBanner.EsconderBanner").Pantalla();
+        string menu = partida.Pantalla();
         Assert.Contains("OpcionesConSesion", menu);
         Assert.DoesNotContain("OpcionesSinSesion", menu);
         Assert.Contains("Ranking: botón", menu);
-        Assert.Contains("Banner: no", menu);
+        Assert.Contains("Banner: sí", menu);
         string registro = servidor.Registro();
         Assert.Contains("register-user ana@correo.es SUCCESS", registro);
         Assert.Contains("log-user-access ana@correo.es SUCCESS", registro);
@@ -106,6 +106,7 @@ public class ServidorTests
         Assert.EndsWith("Jugador 2 / Ana\"", ranking.Split('\n').First(l => l.Contains("Nombres")));
         Assert.Contains("Puntuaciones: \"100 / 90 / 80 / 70 / 60 / 50 / 40 / 30 / 20 / 0\"", ranking);
         Assert.Contains("Remarcado10", ranking);
+        Assert.Contains("Banner: no", ranking);
         Assert.DoesNotContain("Cargando", ranking);
     }
 
