@@ -10,7 +10,7 @@ public class FacebookTests
     [Fact]
     public void EntrarConFacebookRegistraYDaLaSesion()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = new Partida(servidor);
         string menu = EntrarConFacebook(partida, "facebook 1001 Ana García ana@correo.es");
         Assert.Contains("OpcionesConSesion", menu);
@@ -36,7 +36,7 @@ public class FacebookTests
     [Fact]
     public void UnaCuentaSinEmailSeRegistraConSuId()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = new Partida(servidor);
         EntrarConFacebook(partida, "facebook 1002 Luis Pardo");
         Assert.Contains("register-facebook-user 1002@facebook.com SUCCESS", servidor.Registro());
@@ -45,7 +45,7 @@ public class FacebookTests
     [Fact]
     public void LaPuntuacionSePublicaYSeVeEntreLosAmigos()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = new Partida(servidor);
         partida.Enviar("facebook 1001 Ana García", "pulsar BotonesApp.BotonRankingFinal", "pulsar InicioFacebook.BotonLoginFacebook", "esperar 0.2");
         string ranking = partida.Pantalla();

@@ -6,7 +6,7 @@ public class MensajesTests
     [Fact]
     public void ElTokenRecibidoEsElQueLlegaAlServidor()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         string Token(string linea) => Regex.Match(servidor.Registro(), linea + " SUCCESS token=(\\w+)").Groups[1].Value;
         using var partida = new Partida(servidor);
         partida.Enviar("pulsar CambioLogin.AbrirOpciones", "escribir nombreRegistro Ana", "escribir emailRegistro ana@correo.es", "escribir contraseñaRegistro secreta", "pulsar WebServices.BotonRegistrar", "esperar 0.1").Pantalla();

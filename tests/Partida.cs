@@ -14,7 +14,7 @@ public sealed class Partida : IDisposable
     readonly BlockingCollection<string> lineas = new();
     public readonly List<string> salida = new();
 
-    public Partida(Servidor servidor = null, string idioma = "en_US.UTF-8")
+    public Partida(ServidorLocal servidor = null, string idioma = "en_US.UTF-8")
     {
         proceso = Arrancar("ejemplo.dll", lineas);
         proceso.StartInfo.Environment["LANG"] = idioma;
@@ -102,13 +102,13 @@ public sealed class Partida : IDisposable
 }
 
 // El sustituto del servidor en su propio proceso, en un puerto libre.
-public sealed class Servidor : IDisposable
+public sealed class ServidorLocal : IDisposable
 {
     readonly Process proceso;
     public readonly BlockingCollection<string> lineas = new();
     public readonly string url;
 
-    public Servidor(int puerto = 0)
+    public ServidorLocal(int puerto = 0)
     {
         if (puerto == 0)
         {

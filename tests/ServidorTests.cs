@@ -2,7 +2,7 @@ using Xunit;
 
 public class ServidorTests
 {
-    static Partida Registrarse(Servidor servidor, string nombre, string email, string contraseña = "secreta")
+    static Partida Registrarse(ServidorLocal servidor, string nombre, string email, string contraseña = "secreta")
     {
         var partida = new Partida(servidor);
         partida.Enviar("pulsar MostrarEsconderBanner.EsconderBanner", "pulsar CambioLogin.AbrirOpciones", "escribir nombreRegistro " + nombre, "escribir emailRegistro " + email, "escribir contraseñaRegistro " + contraseña, "pulsar WebServices.BotonRegistrar", "esperar 0.1");
@@ -12,7 +12,7 @@ public class ServidorTests
     [Fact]
     public void RegistrarseIniciaLaSesion()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         string menu = partida.Pantalla();
         Assert.Contains("OpcionesConSesion", menu);
@@ -32,7 +32,7 @@ public class ServidorTests
     [InlineData("Ana", "", "secreta")]
     public void LosCamposNoValidosSeMarcanYNoSeEnvian(string nombre, string email, string contraseña)
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = Registrarse(servidor, nombre, email, contraseña);
         Assert.Equal(3, partida.Pantalla().Split("imagen campo_erroneo").Length - 1);
         Assert.Equal("", servidor.Registro());
@@ -41,7 +41,7 @@ public class ServidorTests
     [Fact]
     public void UnEmailYaRegistradoMarcaLosCampos()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         servidor.Peticion("register-user", new { email = "ana@correo.es", name = "Ana", password = "otra" });
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         string menu = partida.Pantalla();
@@ -53,7 +53,7 @@ public class ServidorTests
     [Fact]
     public void IniciarSesionSoloConLaContraseñaBuena()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         Registrarse(servidor, "Ana", "ana@correo.es").Fin();
         using var partida = new Partida(servidor);
         partida.Enviar("pulsar CambioLogin.AbrirOpciones", "escribir emailVerificar ana@correo.es", "escribir contraseñaVerificar mala", "pulsar WebServices.BotonLogin", "esperar 0.1");
@@ -68,7 +68,7 @@ public class ServidorTests
     [Fact]
     public void ElAccesoSeRegistraAlCargarElMenuYAlReintentar()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         partida.Enviar("pulsar BotonesApp.BotonInstrucciones", "pulsar BotonesApp.BotonMenu", "pulsar Logged.ReintentarConexion").Pantalla();
         Assert.Equal(3, servidor.Registro().Split("log-user-access ana@correo.es SUCCESS").Length - 1);
@@ -77,7 +77,7 @@ public class ServidorTests
     [Fact]
     public void CerrarSesionBorraLaMejorPuntuacion()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         partida.Enviar("pulsar BotonesApp.BototonJugar", "esperar 3.5").Soltar(2);
         partida.Soltar(1, fallar: true);
@@ -92,7 +92,7 @@ public class ServidorTests
     [Fact]
     public void ElRankingGeneralDaLaUltimaFilaAlJugadorFueraDelTop10()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         for (int i = 1; i <= 10; i++)
         {
             string email = "jugador" + i + "@correo.es";
@@ -113,7 +113,7 @@ public class ServidorTests
     [Fact]
     public void ElRankingGeneralMarcaAlJugadorDelTop10YElErrorDelServidor()
     {
-        var servidor = new Servidor();
+        var servidor = new ServidorLocal();
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         string ranking = partida.Enviar("pulsar BotonesApp.BotonRanking", "esperar 0.1").Pantalla();
         Assert.Contains("Nombres: \"Ana\"", ranking);
@@ -122,14 +122,14 @@ public class ServidorTests
         // Un servidor nuevo no conoce al jugador.
         int puerto = new Uri(servidor.url).Port;
         servidor.Dispose();
-        using var otro = new Servidor(puerto);
+        using var otro = new ServidorLocal(puerto);
         Assert.Contains("PanelError", partida.Enviar("pulsar Ranking.BotonGeneral", "esperar 0.1").Pantalla());
     }
 
     [Fact]
     public void ElRankingFinalMuestraLasPuntuacionesCercanas()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         for (int i = 1; i <= 2; i++)
         {
             servidor.Peticion("register-user", new { email = i + "@correo.es", name = "Jugador " + i, password = "x" });
@@ -151,7 +151,7 @@ public class ServidorTests
     [Fact]
     public void DesdeElRankingSinSesionSeRegistraYSeVaAlRankingFinal()
     {
-        using var servidor = new Servidor();
+        using var servidor = new ServidorLocal();
         using var partida = new Partida(servidor);
         partida.Enviar("pulsar BotonesApp.BotonRankingFinal", "escribir nombreRegistro Ana", "escribir emailRegistro ana@correo.es", "escribir contraseñaRegistro secreta", "pulsar WebServices.BotonRegistrar", "esperar 0.2");
         string ranking = partida.Pantalla();
