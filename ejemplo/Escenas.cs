@@ -162,17 +162,20 @@ public static class Escenas
         Boton("Volver", null, Objeto("BotonesApp").AddComponent<BotonesApp>(), "BotonMenu");
     }
 
+    // Las tres columnas con un remarcado por fila, la carga y el panel de error de las dos escenas de ranking.
+    static (Text, Text, Text, List<GameObject>, GameObject, GameObject) Tabla(int filas)
+    {
+        GameObject tabla = Objeto("Tabla");
+        GameObject error = Texto("PanelError", null, "Error de conexión").gameObject;
+        error.SetActive(false);
+        return (Texto("Posiciones", tabla), Texto("Nombres", tabla), Texto("Puntuaciones", tabla),
+            Enumerable.Range(1, filas).Select(i => Objeto("Remarcado" + i, tabla, false)).ToList(), Texto("Cargando", null, "Cargando...").gameObject, error);
+    }
+
     static void RankingGeneral()
     {
         Ranking ranking = Objeto("Ranking").AddComponent<Ranking>();
-        GameObject tabla = Objeto("Tabla");
-        ranking.posicion = Texto("Posiciones", tabla);
-        ranking.nombre = Texto("Nombres", tabla);
-        ranking.puntuacion = Texto("Puntuaciones", tabla);
-        ranking.listaRemarcados = Enumerable.Range(1, 10).Select(i => Objeto("Remarcado" + i, tabla, false)).ToList();
-        ranking.carga = Texto("Cargando", null, "Cargando...").gameObject;
-        ranking.panelError = Texto("PanelError", null, "Error de conexión").gameObject;
-        ranking.panelError.SetActive(false);
+        (ranking.posicion, ranking.nombre, ranking.puntuacion, ranking.listaRemarcados, ranking.carga, ranking.panelError) = Tabla(10);
         ranking.botonSeleccionado = Imagen("pestaña_seleccionada");
         ranking.botonNegro = Imagen("pestaña_negra");
         ranking.flechaIzquierda = Boton("General", null, ranking, "BotonGeneral", ranking.botonSeleccionado);
@@ -183,15 +186,8 @@ public static class Escenas
     static void RankingFinal()
     {
         RankingFinal ranking = Objeto("RankingFinal").AddComponent<RankingFinal>();
-        GameObject tabla = Objeto("Tabla");
-        ranking.posicion = Texto("Posiciones", tabla);
-        ranking.nombre = Texto("Nombres", tabla);
-        ranking.puntuacion = Texto("Puntuaciones", tabla);
         // Tres por encima, el jugador y tres por debajo, como responde el servidor.
-        ranking.listaRemarcados = Enumerable.Range(1, 7).Select(i => Objeto("Remarcado" + i, tabla, false)).ToList();
-        ranking.carga = Texto("Cargando", null, "Cargando...").gameObject;
-        ranking.panelError = Texto("PanelError", null, "Error de conexión").gameObject;
-        ranking.panelError.SetActive(false);
+        (ranking.posicion, ranking.nombre, ranking.puntuacion, ranking.listaRemarcados, ranking.carga, ranking.panelError) = Tabla(7);
         ranking.panelFacebook = Objeto("PanelFacebook", null, false);
         Texto("Pregunta", ranking.panelFacebook, "¿Publicar tu puntuación en Facebook?");
         Boton("Publicar", ranking.panelFacebook, ranking, "LogInFace");
