@@ -73,16 +73,19 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG()
         {
+            // Cada fila: el filtro 0 y los píxeles RGBA en blanco.
+            byte[] fila = Enumerable.Repeat((byte)255, 1 + ancho * 4).ToArray();
+            fila[0] = 0;
             var filas = new MemoryStream();
             using (var z = new ZLibStream(filas, CompressionLevel.Optimal, true))
                 for (int y = 0; y < alto; y++)
-                    z.Write(new byte[1 + ancho * 4].Select((b, i) => i == 0 ? (byte)0 : (byte)255).ToArray());
+                    z.Write(fila);
             var cabecera = new byte[13];
             BinaryPrimitives.WriteInt32BigEndian(cabecera, ancho);
             BinaryPrimitives.WriteInt32BigEndian(cabecera.AsSpan(4), alto);
             cabecera[8] = 8;
             cabecera[9] = 6;
-            var png = new MemoryStream(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }.Length);
+            var png = new MemoryStream();
             png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
             Trozo(png, "IHDR", cabecera);
             Trozo(png, "IDAT", filas.ToArray());
