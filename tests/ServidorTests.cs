@@ -9,6 +9,13 @@ public class ServidorTests
         return partida;
     }
 
+    // Otro jugador se registra con la contraseña "x" (su MD5 después) y sube su puntuación.
+    static void OtroJugador(ServidorLocal servidor, string email, string nombre, int puntos)
+    {
+        servidor.Peticion("register-user", new { email, name = nombre, password = "x" });
+        servidor.Peticion("mole-game-upload-score", new { user_email = email, password = "9dd4e461268c8034f5c8564e155c67a6", game_id = "4", score = puntos.ToString() });
+    }
+
     [Fact]
     public void RegistrarseIniciaLaSesion()
     {
@@ -96,8 +103,7 @@ public class ServidorTests
         for (int i = 1; i <= 10; i++)
         {
             string email = "jugador" + i + "@correo.es";
-            servidor.Peticion("register-user", new { email, name = i == 10 ? "Bartolomé Esteban Murillo" : "Jugador " + i, password = "x" });
-            servidor.Peticion("mole-game-upload-score", new { user_email = email, password = "9dd4e461268c8034f5c8564e155c67a6", game_id = "4", score = (i * 10).ToString() });
+            OtroJugador(servidor, email, i == 10 ? "Bartolomé Esteban Murillo" : "Jugador " + i, i * 10);
         }
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         string ranking = partida.Enviar("pulsar BotonesApp.BotonRanking", "esperar 0.1").Pantalla();
@@ -132,8 +138,7 @@ public class ServidorTests
         using var servidor = new ServidorLocal();
         for (int i = 1; i <= 2; i++)
         {
-            servidor.Peticion("register-user", new { email = i + "@correo.es", name = "Jugador " + i, password = "x" });
-            servidor.Peticion("mole-game-upload-score", new { user_email = i + "@correo.es", password = "9dd4e461268c8034f5c8564e155c67a6", game_id = "4", score = (i * 2 - 1).ToString() });
+            OtroJugador(servidor, i + "@correo.es", "Jugador " + i, i * 2 - 1);
         }
         using var partida = Registrarse(servidor, "Ana", "ana@correo.es");
         partida.Enviar("pulsar BotonesApp.BototonJugar", "esperar 3.5").Soltar(3);
