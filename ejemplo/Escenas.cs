@@ -61,8 +61,8 @@ public static class Escenas
         Objeto("DetectarIdioma").AddComponent<DetectarIdioma>();
         GameObject inicio = Objeto("PanelInicio");
         TraduccionTexto titulo = Texto("Titulo", inicio).gameObject.AddComponent<TraduccionTexto>();
-        titulo.castellano = "Skyscraper: construye el rascacielos más alto";
-        titulo.ingles = "Skyscraper: build the highest building";
+        titulo.castellano = "Apila los ladrillos y levanta la torre más alta";
+        titulo.ingles = "Stack the bricks and raise the highest tower";
         GameObject logo = Objeto("Logo", inicio);
         logo.AddComponent<Image>();
         TraduccionImagen imagenLogo = logo.AddComponent<TraduccionImagen>();

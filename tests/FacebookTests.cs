@@ -31,6 +31,10 @@ public class FacebookTests
         Assert.Contains("PanelLogin", menu);
         Assert.Contains("PanelInicio", menu);
         Assert.Equal("", servidor.Registro());
+        // En otra ejecución del juego la cuenta trae un token nuevo y entra igual.
+        using var otra = new Partida(servidor);
+        Assert.Contains("OpcionesConSesion", EntrarConFacebook(otra, "facebook 1001 Ana García ana@correo.es"));
+        Assert.Contains("log-user-access ana@correo.es SUCCESS", servidor.Registro());
     }
 
     [Fact]

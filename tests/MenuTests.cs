@@ -3,17 +3,20 @@ using Xunit;
 public class MenuTests
 {
     [Theory]
-    [InlineData("es_ES.UTF-8", "Skyscraper: construye el rascacielos más alto", "logo_castellano", "Música: sí")]
-    [InlineData("en_US.UTF-8", "Skyscraper: build the highest building", "logo_ingles", "Music: yes")]
-    public void ElIdiomaDelDispositivoEligeTextosEImagenes(string idioma, string titulo, string logo, string musica)
+    [InlineData("es_ES.UTF-8", "Apila los ladrillos y levanta la torre más alta", "logo_castellano", "Música: sí", "¡Juega a ", "/index.html")]
+    [InlineData("en_US.UTF-8", "Stack the bricks and raise the highest tower", "logo_ingles", "Music: yes", "¡Play ", "/indexEnglish.html")]
+    public void ElIdiomaDelDispositivoEligeTextosEImagenes(string idioma, string titulo, string logo, string musica, string invitacion, string pagina)
     {
         using var partida = new Partida(idioma: idioma);
         string menu = partida.Pantalla();
         Assert.Contains("Titulo: \"" + titulo + "\"", menu);
         Assert.Contains("Logo: imagen " + logo, menu);
         Assert.Contains("Musica: \"" + musica + "\"", menu);
-        partida.Enviar("pulsar BotonesApp.BotonInstrucciones");
+        partida.Enviar("pulsar BotonesApp.BotonCompartir", "pulsar BotonesApp.BotonInstrucciones");
         Assert.Contains(idioma.StartsWith("es") ? "Toca la pantalla" : "Tap the screen", partida.Pantalla());
+        string compartir = partida.Fin().Split('\n').Single(l => l.StartsWith("Compartir: "));
+        Assert.Contains(" | " + invitacion, compartir);
+        Assert.EndsWith(pagina, compartir);
     }
 
     [Fact]
@@ -50,11 +53,10 @@ public class MenuTests
         Assert.Contains("Banner: no", instrucciones);
         Assert.StartsWith("== Menu ==", partida.Enviar("pulsar BotonesApp.BotonMenu").Pantalla());
         Assert.StartsWith("== LoginPreRanking ==", partida.Enviar("pulsar BotonesApp.BotonRankingFinal").Pantalla());
-        partida.Enviar("pulsar BotonesApp.BotonMenu", "pulsar BotonesApp.BotonMasJuegos", "pulsar BotonesApp.BotonCompartir");
+        partida.Enviar("pulsar BotonesApp.BotonMenu", "pulsar BotonesApp.BotonMasJuegos");
         Assert.StartsWith("== Juego ==", partida.Enviar("pulsar BotonesApp.BototonJugar").Pantalla());
         string salida = partida.Fin();
         Assert.Contains("OpenURL: http://games.example/studio/index.html", salida);
-        Assert.Contains("Compartir: Play Skyscraper | ¡Play Skycraper and create the highest building of the city! | http://games.example/SkyscraperMobile/indexEnglish.html", salida);
         Assert.Contains("Analytics: Partida {Registrado Facebook: False, Registro Normal: False}", salida);
     }
 

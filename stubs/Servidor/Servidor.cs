@@ -21,6 +21,7 @@ namespace Servidor {
         public string Password;
         public string Icono;
         public string TokenFirebase;
+        public string FacebookId; // solo los usuarios de Facebook
         public int Accesos;
     }
 
@@ -122,14 +123,21 @@ namespace Servidor {
         static JObject Registrar(JObject p, string password) {
             string email = Texto(p, "email");
             if(string.IsNullOrEmpty(email)) return Error("Falta el email");
-            if(usuarios.ContainsKey(email)) return Error("El usuario ya existe");
+            string facebookId = Texto(p, "facebook_id");
+            Usuario existente;
+            if(usuarios.TryGetValue(email, out existente)) {
+                // Un usuario de Facebook que vuelve trae un token nuevo, que pasa a ser su contraseña
+                if(facebookId != null && existente.FacebookId == facebookId) existente.Password = password;
+                return Error("El usuario ya existe");
+            }
             Usuario u = new Usuario {
                 Id = (usuarios.Count + 1).ToString(),
                 Nombre = Texto(p, "name"),
                 Email = email,
                 Password = password,
                 Icono = Texto(p, "icon"),
-                TokenFirebase = Texto(p, "firebase_token")
+                TokenFirebase = Texto(p, "firebase_token"),
+                FacebookId = facebookId
             };
             usuarios[email] = u;
             return Exito(new JObject { ["id"] = u.Id });
