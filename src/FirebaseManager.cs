@@ -40,9 +40,9 @@ public class FirebaseManager : MonoBehaviour {
     /// This method will receive the messages of firebase and show them
     /// </summary>
     public void OnMessageReceived(object sender, MessageReceivedEventArgs e) {
-        Debug.Log("Titulo: " + e.Message.Notification.Title);
-        Debug.Log("Body: " + e.Message.Notification.Body);
-        Debug.Log("Tag: " + e.Message.Notification.Tag);
+        Debug.Log("Titulo: " + e.Message.Notification?.Title);
+        Debug.Log("Body: " + e.Message.Notification?.Body);
+        Debug.Log("Tag: " + e.Message.Notification?.Tag);
         Debug.Log("Datos mensaje...");
 
         var data = e.Message.Data;

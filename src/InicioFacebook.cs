@@ -40,6 +40,9 @@ public class InicioFacebook : MonoBehaviour {
         if(FB.IsInitialized) {
             var perms = new List<string>() { "public_profile", "email", "user_friends" };
             FB.LogInWithReadPermissions(perms, FaceBookCallback);
+        } else {
+            panelInicial.SetActive(true);
+            panelLogin.SetActive(true);
         }
     }
 
@@ -56,6 +59,7 @@ public class InicioFacebook : MonoBehaviour {
         if(FB.IsLoggedIn) {
 
             facebookToken = result.AccessToken.TokenString;
+            usuario = new UsuarioFacebook();
 
             //Solicitar información del usuario
             FB.API("/me?fields=first_name,last_name,email,id", HttpMethod.GET, graphCallback);
@@ -72,7 +76,14 @@ public class InicioFacebook : MonoBehaviour {
     }
 
     private void graphCallback(IGraphResult result) {
-        usuario = new UsuarioFacebook();
+        if(result.Error != null) {
+
+            Analytics.CustomEvent("Intento login Facebook fallido");
+
+            panelInicial.SetActive(true);
+            panelLogin.SetActive(true);
+            return;
+        }
 
         if(!result.ResultDictionary.ContainsKey("email")) {
             
@@ -83,6 +94,10 @@ public class InicioFacebook : MonoBehaviour {
         usuario.nombre = result.ResultDictionary["first_name"].ToString() + " " + result.ResultDictionary["last_name"].ToString();
         usuario.id = result.ResultDictionary["id"].ToString();
         usuario.token = facebookToken;
+
+        //La foto puede llegar antes que la información del usuario
+        if(usuario.imagen != null)
+            StartCoroutine(RegistrarUsuarioFacebook());
     }
 
     void GetPicture(IGraphResult result) {
@@ -92,7 +107,8 @@ public class InicioFacebook : MonoBehaviour {
 
             usuario.imagen = System.Convert.ToBase64String(imagenJugador);
             
-            StartCoroutine(RegistrarUsuarioFacebook());
+            if(usuario.id != null)
+                StartCoroutine(RegistrarUsuarioFacebook());
         } else {
 
             Analytics.CustomEvent("Intento login Facebook fallido");
@@ -148,9 +164,10 @@ public class InicioFacebook : MonoBehaviour {
 
                 Analytics.CustomEvent("Intento login Facebook fallido");
 
-                Debug.LogError("Hay algún error al crear usuario en Facebook. Error: " + facebookWWW.error);
+                Debug.LogError("Hay algún error al crear usuario en Facebook. Error: " + facebookWWW.text);
 
                 panelInicial.SetActive(true);
+                panelLogin.SetActive(true);
             }
         } else if(facebookWWW.text.Contains("SUCCESS")) {
             Debug.Log("Usuario de facebook creado");
@@ -193,7 +210,7 @@ public class InicioFacebook : MonoBehaviour {
 
             Analytics.CustomEvent("Intento login Facebook fallido");
 
-            Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.error);
+            Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.text);
 
             panelInicial.SetActive(true);
             panelLogin.SetActive(true);

@@ -71,6 +71,7 @@ public class Limite : MonoBehaviour {
             
             if(AdmobManager.manager.videoCerrado && !AdmobManager.manager.videoVisto) {
                 Debug.Log("Pierdes por charlie");
+                yaHecho = true;
                 panelSegundoIntento.SetActive(false);
                 contar = false;
                 resucitado = false;

@@ -56,7 +56,7 @@ public class Logged : MonoBehaviour {
             // well.
             if (accesoWWW.text.Contains("ERROR"))
             {
-                Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.error);
+                Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.text);
             }
             else if (accesoWWW.text.Contains("SUCCESS"))
             {

@@ -158,6 +158,7 @@ public class Ranking : MonoBehaviour
             else
             {
                 Debug.Log("Error al descargar el ranking");
+                panelError.SetActive(true);
             }
         }
     }

@@ -174,7 +174,7 @@ public class WebServices : MonoBehaviour {
 
                 Analytics.CustomEvent("Intento registro fallido");
 
-                Debug.LogError("Hay algún error al crear usuario. Error: " + registrarWWW.error);
+                Debug.LogError("Hay algún error al crear usuario. Error: " + registrarWWW.text);
                 panelRegistro.SetActive(true);
                 panelInicio.SetActive(true);
                 panelOpciones.SetActive(true);
@@ -236,7 +236,7 @@ public class WebServices : MonoBehaviour {
 
             Analytics.CustomEvent("Intento login normal fallido");
 
-            Debug.LogError("Hay algún error al verificar usuario. Error: " + verificarWWW.error);
+            Debug.LogError("Hay algún error al verificar usuario. Error: " + verificarWWW.text);
             panelLogin.SetActive(true);
             emailVerificar.image.sprite = campoErroneo;
             contraseñaVerificar.image.sprite = campoErroneo;
@@ -283,9 +283,15 @@ public class WebServices : MonoBehaviour {
             panelError.SetActive(true);
 
             Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.error);
+            panelLogin.SetActive(true);
+            panelInicio.SetActive(true);
+            panelOpciones.SetActive(true);
         } else if(accesoWWW.text.Contains("ERROR")) {
 
-            Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.error);
+            Debug.LogError("Hay algún error al verificar el acceso del usuario. Error: " + accesoWWW.text);
+            panelLogin.SetActive(true);
+            panelInicio.SetActive(true);
+            panelOpciones.SetActive(true);
         } else if(accesoWWW.text.Contains("SUCCESS")) {
 
             PlayerPrefs.SetInt("normal", 1);

@@ -52,5 +52,7 @@ public class AnunciosTests
         Assert.Contains("PuntosFinales: \"5\"", pantalla);
         Assert.Contains("Intersticiales mostrados: 1", pantalla);
         Assert.DoesNotContain("PanelSegundoIntento", pantalla);
+        // La partida se pierde una sola vez, no en cada fotograma.
+        Assert.Single(partida.Enviar("esperar 1").Fin().Split('\n'), l => l.ToLower().StartsWith("pierdes"));
     }
 }
