@@ -36,8 +36,8 @@ public class Ladrillo : MonoBehaviour {
         }
 
         //Escoger color aleatorio
-        int sprite = Random.Range(0, imagenes.Count);
-        imagenBloque.sprite = imagenes[sprite];
+        int indiceImagen = Random.Range(0, imagenes.Count);
+        imagenBloque.sprite = imagenes[indiceImagen];
     }
 
     void Update() {
@@ -106,8 +106,8 @@ public class Ladrillo : MonoBehaviour {
                     transform.position = new Vector3(other.transform.position.x, transform.position.y, transform.position.z);
 
                     //Crear particulas
-                    GameObject aux = Instantiate(prefabParticulas, this.transform);
-                    aux.transform.position = new Vector3(transform.position.x, transform.position.y - 0.6f, transform.position.z);
+                    GameObject particulas = Instantiate(prefabParticulas, this.transform);
+                    particulas.transform.position = new Vector3(transform.position.x, transform.position.y - 0.6f, transform.position.z);
                 }
             }
         }

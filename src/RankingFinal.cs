@@ -222,10 +222,10 @@ public class RankingFinal : MonoBehaviour {
 
         if (respuestaSubirPuntuacion.data.scores_above.Count != 0)
         {
-            foreach (DatosRespuestaPuntuacion rKeyValuePair in respuestaSubirPuntuacion.data.scores_above)
+            foreach (DatosRespuestaPuntuacion datoPuntuacion in respuestaSubirPuntuacion.data.scores_above)
             {
                 //Añadimos la puntuación superior actual.
-                ArrayPuntuaciones.usuariosMostrar.Add(new UsuarioRanking(rKeyValuePair.position, rKeyValuePair.user.name, rKeyValuePair.score));
+                ArrayPuntuaciones.usuariosMostrar.Add(new UsuarioRanking(datoPuntuacion.position, datoPuntuacion.user.name, datoPuntuacion.score));
             }
         }
 
@@ -237,10 +237,10 @@ public class RankingFinal : MonoBehaviour {
 
         if (respuestaSubirPuntuacion.data.scores_below.Count != 0)
         {
-            foreach (DatosRespuestaPuntuacion rKeyValuePair in respuestaSubirPuntuacion.data.scores_below)
+            foreach (DatosRespuestaPuntuacion datoPuntuacion in respuestaSubirPuntuacion.data.scores_below)
             {
                 //Añadimos la puntuación inferior actual.
-                ArrayPuntuaciones.usuariosMostrar.Add(new UsuarioRanking(rKeyValuePair.position, rKeyValuePair.user.name, rKeyValuePair.score));
+                ArrayPuntuaciones.usuariosMostrar.Add(new UsuarioRanking(datoPuntuacion.position, datoPuntuacion.user.name, datoPuntuacion.score));
             }
         }
     }
