@@ -160,7 +160,7 @@ public class ManagerJuego : MonoBehaviour
 
     void SpawnLadrillo()
     {
-        objetoLadrillo = (GameObject)Instantiate(prefabLadrillo);
+        objetoLadrillo = Instantiate(prefabLadrillo);
         objetoLadrillo.transform.position = posicionSpawn.position;
         grua.position = new Vector3(posicionSpawn.position.x, posicionSpawn.position.y + 1.8f, grua.position.z);
         imagenGrua.sprite = gruaCerrada;
@@ -196,7 +196,7 @@ public class ManagerJuego : MonoBehaviour
         ladrillo = objetoLadrillo.GetComponent<Ladrillo>();
         // Integer division steps speed every 5 floors: 12 floors gives 2 * 0.01 = 0.02, capped at
         // 0.07 from 35 floors on.
-        float velocidad = (float)(contadorLadrillos / 5) * 0.01f;
+        float velocidad = (contadorLadrillos / 5) * 0.01f;
         if (velocidad > 0.07f)
         {
             velocidad = 0.07f;
